@@ -13,7 +13,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
     public static string[] products = {
         "donttrap_removeads"
         };
-    private Action<bool> OnPurchase = null;
+    private static Action<bool> OnPurchase = null;
     
 	private void Start ()
 	{

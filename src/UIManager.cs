@@ -170,11 +170,10 @@ public class UIManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The page opened is the URL held in url when OpenURL runs.
+    /// The shared text carries the best score, as Tweet's does.
     /// </summary>
     public void ShareOnFB () {
         string url = "https://www.facebook.com/sharer/sharer.php?u=" + WWW.EscapeURL("Beat my score: " + GameManager.instance.highScore + " in #" + Application.productName.Replace(" ", string.Empty) + " by @examplestudio. http://examplestudio.example");
-        url = "https://www.facebook.com/sharer/sharer.php?u=" + WWW.EscapeURL("http://examplestudio.example/itsatrap");
         Application.OpenURL (url);
     }
 
