@@ -84,10 +84,15 @@ public static class Program {
         Console.WriteLine(string.Join(" | ", Scenes.texts.Where(t => t.text.gameObject.activeInHierarchy && t.text.text != string.Empty)
             .Select(t => (t.label + " " + t.text.text).Trim())));
         Player player = UnityEngine.Object.FindObjectOfType<Player>();
-        Transform elements = GenerateMainElements.instance.transform;
-        List<_EnemyControl> enemies = Enumerable.Range(0, elements.childCount).Select(i => elements.GetChild(i).GetComponent<_EnemyControl>()).Where(e => e != null).ToList();
+        List<_EnemyControl> enemies = Enemies();
         for (int y = K.columnCount - 1; y >= 0; y--)
             Console.WriteLine(string.Join(" ", Enumerable.Range(0, K.columnCount).Select(x => Cell(player, enemies, x, y))));
+    }
+
+    /// <summary>The enemies on the board: the children of GenerateMainElements that are enemies.</summary>
+    public static List<_EnemyControl> Enemies () {
+        Transform elements = GenerateMainElements.instance.transform;
+        return Enumerable.Range(0, elements.childCount).Select(i => elements.GetChild(i).GetComponent<_EnemyControl>()).Where(e => e != null).ToList();
     }
 
     /// <summary>P the player, E an enemy, # a block, else the dots left on the cell.</summary>

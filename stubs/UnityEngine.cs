@@ -456,7 +456,7 @@ namespace UnityEngine {
 
         /// <summary>A fresh start of the program: every object goes, kept ones too, and the scene is loaded.</summary>
         public static void Start (string scene) {
-            foreach (GameObject g in objects.ToList())
+            foreach (GameObject g in objects.ToList().Where(g => !g.destroyed))
                 Kill(g);
             destroying.Clear();
             routines.Clear();
@@ -565,7 +565,7 @@ namespace UnityEngine {
 
         private static void EndOfFrame () {
             foreach (Object o in destroying.ToList()) {
-                if (o is GameObject g) {
+                if (o is GameObject g && !g.destroyed) {
                     g.transform.SetParent(null);
                     Kill(g);
                 } else if (o is Component c && !c.destroyed) {
