@@ -76,10 +76,7 @@ namespace DG.Tweening {
             Move(target, duration, () => target.localPosition, v => target.localPosition = v, endValue);
 
         public static Tween DOLocalMoveY (this Transform target, float endValue, float duration) =>
-            DOTweenComponent.Add(target, duration, () => {
-                float from = target.localPosition.y;
-                return k => target.localPosition = new Vector3(target.localPosition.x, Lerp(from, endValue, k), target.localPosition.z);
-            });
+            Move(target, duration, () => target.localPosition, v => target.localPosition = new Vector3(target.localPosition.x, v.y, target.localPosition.z), new Vector3(0, endValue));
 
         public static Tween DOScale (this Transform target, Vector3 endValue, float duration) =>
             Move(target, duration, () => target.localScale, v => target.localScale = v, endValue);
@@ -88,10 +85,7 @@ namespace DG.Tweening {
             Move(target, duration, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue);
 
         public static Tween DOAnchorPosY (this RectTransform target, float endValue, float duration) =>
-            DOTweenComponent.Add(target, duration, () => {
-                float from = target.anchoredPosition.y;
-                return k => target.anchoredPosition = new Vector2(target.anchoredPosition.x, Lerp(from, endValue, k));
-            });
+            Move(target, duration, () => target.anchoredPosition, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v.y), new Vector2(0, endValue));
 
         /// <summary>Fast turns the shorter way round.</summary>
         private static Tween Turn (Transform target, float duration, Func<Quaternion> get, Action<Quaternion> set, float to) =>

@@ -316,8 +316,10 @@ public class GameTests {
         Assert.Null(Object.FindObjectOfType<Tutorial>());
         Assert.Contains("[banner] shown", Printed);
         Program.Do("tutorial");
+        screen.GetStringBuilder().Clear();
         Program.Do("skip");
         Assert.Null(Object.FindObjectOfType<Tutorial>());
+        Assert.Contains("[banner] shown", Printed);
 
         Program.Do("play");
         Assert.True(Shown("TutorialPopup"));
