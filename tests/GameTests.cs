@@ -35,7 +35,8 @@ public class GameTests {
 
     /// <summary>
     /// Starts the program and presses play. A given player cell sets the debugger fields as a designer
-    /// would: the player there, and up to count enemies of one kind spawned on one cell.
+    /// would: the player there, and up to count enemies of one kind spawned on one cell; with no kind,
+    /// enemies spawn as in play.
     /// </summary>
     private static void Play (Vector2? player = null, int count = 0, string kind = "Walker", Vector2 spawn = default) {
         Program.Start();
@@ -43,13 +44,14 @@ public class GameTests {
         Host.Frame();
         if (player != null) {
             Scenes.Set(Player, "debug", true, "debugPosition", player.Value);
-            Spawn(kind, spawn, count, true);
+            if (kind != null)
+                Spawn(kind, spawn, count);
         }
         Host.Run(1);
     }
 
-    private static void Spawn (string kind, Vector2 cell, int count = 2, bool debug = true) =>
-        Scenes.Set(GenerateMainElements.instance, "debug", debug, "generateFirst", true, "generateNumOfEnemies", count,
+    private static void Spawn (string kind, Vector2 cell, int count = 2) =>
+        Scenes.Set(GenerateMainElements.instance, "debug", true, "generateFirst", true, "generateNumOfEnemies", count,
             "spawnPosition", cell, "debugEnemies", new[] { Kind(kind) });
 
     private static void Face (_EnemyControl enemy, float angle) => enemy.transform.localRotation = Quaternion.Euler(0, 0, angle);
@@ -84,11 +86,7 @@ public class GameTests {
 
     [Fact]
     public void SwipeMovesOneCellUnlessABorderStopsItAndEachMoveBringsAnEnemy () {
-        Program.Start();
-        Object.FindObjectOfType<MenuManager>().StartGame();
-        Host.Frame();
-        Scenes.Set(Player, "debug", true, "debugPosition", new Vector2(0, 0));
-        Host.Run(1);
+        Play(new Vector2(0, 0), kind: null);
         Program.Do("left");
         Assert.Equal(new Vector2(0, 0), At(Player));
         Assert.DoesNotContain("[sound] move", Printed);
