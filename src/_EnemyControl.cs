@@ -35,7 +35,7 @@ public class _EnemyControl : MonoBehaviour {
     /// </summary>
     private bool isVertical {
         get {
-            if (Mathf.RoundToInt(transform.localRotation.eulerAngles.z) == 0 || Mathf.RoundToInt(transform.localRotation.eulerAngles.z) == 180)
+            if (Mathf.RoundToInt(transform.localRotation.eulerAngles.z) % 360 == 0 || Mathf.RoundToInt(transform.localRotation.eulerAngles.z) == 180)
                 return true;
             else
                 return false;
@@ -101,7 +101,7 @@ public class _EnemyControl : MonoBehaviour {
     /// </summary>
     private void RotateDirectionSprites () {
         foreach (SpriteRenderer sr in directionsSR) {
-            sr.sprite = directionSprite[Mathf.RoundToInt(sr.transform.rotation.eulerAngles.z)];
+            sr.sprite = directionSprite[Mathf.RoundToInt(sr.transform.rotation.eulerAngles.z) % 360];
         }
     }
 
@@ -221,7 +221,7 @@ public class _EnemyControl : MonoBehaviour {
             zRotation = diff.x > 0 ? 270 : 90;
         }
 
-        if (Mathf.RoundToInt(transform.localRotation.eulerAngles.z) == Mathf.RoundToInt(zRotation)) {
+        if (Mathf.RoundToInt(transform.localRotation.eulerAngles.z) % 360 == Mathf.RoundToInt(zRotation)) {
             return false;
         } else {
             transform.DOLocalRotate(new Vector3(0, 0, zRotation), 0.2f, RotateMode.Fast).OnComplete(RotateDirectionSprites);
@@ -273,26 +273,26 @@ public class _EnemyControl : MonoBehaviour {
         } else if (type.hitDirs.Length == 2) {
             if (isVertical) {
                 if (diff.y < 0) {
-                    dir = -transform.up;
+                    dir = -Vector3.up;
                 } else if (diff.y > 0) {
-                    dir = transform.up;
+                    dir = Vector3.up;
                 }
             } else {
                 if (diff.x > 0) {
-                    dir = -transform.up;
+                    dir = Vector3.right;
                 } else if (diff.x < 0) {
-                    dir = transform.up;
+                    dir = -Vector3.right;
                 }
             }
         } else if (type.hitDirs.Length == 4) {
             if (diff.y > 0) {
-                dir = transform.up;
+                dir = Vector3.up;
             } else if (diff.y < 0) {
-                dir = -transform.up;
+                dir = -Vector3.up;
             } else if (diff.x > 0) {
-                dir = transform.right;
+                dir = Vector3.right;
             } else if (diff.x < 0) {
-                dir = -transform.right;
+                dir = -Vector3.right;
             }
         }
 

@@ -157,7 +157,8 @@ public class GameTests {
     [Fact]
     public void APusherPushesThePlayerOneCellAndAFreshEnemyHoldsItsAttack () {
         Play(new Vector2(1, 1), 2, "Pusher", new Vector2(2, 0));
-        Face(Enemy(2, 0), 0);
+        // The engine can report a turn back to 0 as just under 360.
+        Face(Enemy(2, 0), -0.0001f);
         Spawn("Chaser", new Vector2(3, 2));
         Program.Do("right");
         Assert.Equal(new Vector2(2, 2), At(Player));
@@ -203,8 +204,14 @@ public class GameTests {
         Face(Enemy(1, 2), 0);
         Program.Do("down");
         Assert.NotNull(Enemy(1, 1));
+        Face(Enemy(1, 1), 270);
+        Program.Do("left");
+        Face(Enemy(2, 1), 180);
+        Program.Do("right");
+        Assert.NotNull(Enemy(2, 0));
 
         Play(new Vector2(4, 0), 1, "Chaser", new Vector2(0, 4));
+        Face(Enemy(0, 4), 180);
         Program.Do("up");
         Assert.NotNull(Enemy(0, 3));
     }
