@@ -29,7 +29,7 @@ public class CameraControl : MonoBehaviour
             if (orientation == DeviceOrientation.Orientation.Vertical) {
                 transform.position = new Vector3(2f, 2f, -10);
             } else if (orientation == DeviceOrientation.Orientation.Horizontal) {
-                if ((float)Screen.width / (float)Screen.height < 1.5f) {
+                if ((float)Screen.width / Screen.height < 1.5f) {
                     transform.position = new Vector3(3.4f, 2.3f, -10f);
                 }
             }

@@ -339,7 +339,7 @@ public class _EnemyControl : MonoBehaviour {
     /// </summary>
     public void DieAnimation () {
         SoundManager.instance.DieSound();
-        GameObject effect = Instantiate(deathExplodePrefab, transform.position, Quaternion.identity) as GameObject;
+        GameObject effect = Instantiate(deathExplodePrefab, transform.position, Quaternion.identity);
         for (int i = 0; i < effect.transform.childCount; i++) {
             Transform tr = effect.transform.GetChild(i);
             var main = tr.GetComponent<ParticleSystem>().main;
