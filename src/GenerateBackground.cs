@@ -21,7 +21,7 @@ public class GenerateBackground : MonoBehaviour
         // columnCount - 1).
         for (int y = 0; y < K.columnCount; y++) {
             for (int x = 0; x < K.columnCount; x++) {
-                Vector2 pos = new Vector2(Mathf.RoundToInt(x), Mathf.RoundToInt(y));
+                Vector2 pos = new Vector2(x, y);
 
                 GameObject bg = Instantiate(bgPrefab, pos, Quaternion.identity, transform);
                 bg.GetComponent<SpriteRenderer>().sprite = tile;

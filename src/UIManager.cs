@@ -193,10 +193,10 @@ public class UIManager : MonoBehaviour {
         gameObject.GetComponent<SpriteRenderer>().DOFade(0.42f, 0.3f);
 
         winStatus.text = text;
-        winStatus.GetComponent<TextMeshProUGUI>().DOFade(0f, 0f);
+        winStatus.DOFade(0f, 0f);
         // The buttons appear only after the status text has finished fading in, so the sequence
         // takes about 1 s in total (0.5 s, then 0.5 s).
-        winStatus.GetComponent<TextMeshProUGUI>().DOFade(1f, 0.5f).OnComplete (() => {
+        winStatus.DOFade(1f, 0.5f).OnComplete (() => {
             winStatus.GetComponent<RectTransform>().DOAnchorPos(new Vector2(0f, 1.2f), 0.5f);
             fbButton.GetComponent<Image>().DOFade(1f, 0.5f);
             twitterButton.GetComponent<Image>().DOFade(1f, 0.5f);
